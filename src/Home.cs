@@ -139,6 +139,7 @@ public class Home : MonoBehaviour, IPermissionInterface
 
     void Start()
     {
+        StartCoroutine(download());
         if (!firstIn)
         {
             PluginManager.Instance.adsPlugin.ShowAd(2722);
