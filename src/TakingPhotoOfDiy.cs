@@ -108,7 +108,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
 
     public void OnCloseVedio(AdType adType)
     {
-        if(adType == AdType.VIDEO )
+        if(adType == AdType.kADTypeVideo )
         {
             AudioManager.Instance.PlayBgMusic(Resources.Load<AudioClip>("Sounds/SoundEffects/Flying"), true);
         }
@@ -116,7 +116,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     
     public void OnAdsShow(AdType adType)
     {
-        if (adType == AdType.VIDEO)
+        if (adType == AdType.kADTypeVideo)
         {
             AudioManager.Instance.StopBgMusic();
             AudioManager.Instance.StopAllMusic();

@@ -54,14 +54,14 @@ namespace DlibFaceLandmarkDetectorProject
 
         public void OnCloseVedio(AdType adType)
         {
-            if(adType == AdType.AdTypeVedio)
+            if(adType == AdType.kADTypeVideo)
             {
                 webCamTextureToMatHelper.Play();
             }
         }
         public void OnAdsShow(AdType adType)
         {
-            if(adType == AdType.AdTypeVedio)
+            if(adType == AdType.kADTypeVideo)
             {
                 webCamTextureToMatHelper.Pause();
             }
