@@ -10,7 +10,7 @@ public class SceneTests
     static string Active { get { return SceneManager.GetActiveScene().name; } }
 
     [Fact]
-    public void LaunchOpensHomeFiveSecondsAfterTheNetworkCheck()
+    public void LaunchAndLogoOpenHome()
     {
         Host.Start("Launch");
         new GameObject("Launch").AddComponent<LaunchScene>();
@@ -18,11 +18,7 @@ public class SceneTests
         Assert.Equal("Launch", Active);
         Player.Run(0.4f);
         Assert.Equal("Home", Active);
-    }
 
-    [Fact]
-    public void LogoOpensHomeAfterOneSecond()
-    {
         Host.Start("Logo");
         new GameObject("Logo").AddComponent<LogoScene>();
         Player.Run(0.9f);
