@@ -388,12 +388,12 @@ public class IapManager : MonoBehaviour
                 SetBuy(iapId);
             }
             PluginManager.Instance.internalSDk.popAlertDialog("Your content has been restored!");
+            allGoods.Clear();
         }
         else
         {
             PluginManager.Instance.internalSDk.popAlertDialog("No purchase record has been found.");
         }
-        allGoods.Clear();
     }
 
     void OnRestoreSuccess(string iapId)
