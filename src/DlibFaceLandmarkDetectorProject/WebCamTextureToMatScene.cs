@@ -36,22 +36,30 @@ namespace DlibFaceLandmarkDetectorProject
         {
             webCamTextureToMatHelper = GetComponent<WebCamTextureToMatHelper>();
             if (webCamTextureToMatHelper == null)
+            {
                 webCamTextureToMatHelper = gameObject.AddComponent<WebCamTextureToMatHelper>();
+            }
             webCamTextureToMatHelper.Initialize();
             webCamTextureToMatHelper.Play();
 
             // The model is downloaded by Home; without it no face is ever found.
             string modelPath = Application.persistentDataPath + "/shape_predictor_68_face_landmarks.dat";
             if (File.Exists(modelPath))
+            {
                 faceLandmarkDetector = new FaceLandmarkDetector(modelPath);
+            }
             else
+            {
                 Debug.LogError("shape_predictor_68_face_landmarks.dat is missing: " + modelPath);
+            }
         }
 
         protected void Update()
         {
             if (webCamTextureToMatHelper == null || !webCamTextureToMatHelper.IsPlaying() || !webCamTextureToMatHelper.DidUpdateThisFrame())
+            {
                 return;
+            }
 
             Mat mat = webCamTextureToMatHelper.GetMat();
             List<Rect> faces = new List<Rect>();
@@ -72,7 +80,9 @@ namespace DlibFaceLandmarkDetectorProject
             }
 
             if (texture == null || texture.width != mat.width || texture.height != mat.height)
+            {
                 texture = new Texture2D(mat.width, mat.height);
+            }
             texture.SetPixels32(mat.pixels);
             texture.Apply();
         }
@@ -80,9 +90,13 @@ namespace DlibFaceLandmarkDetectorProject
         protected void OnDestroy()
         {
             if (webCamTextureToMatHelper != null)
+            {
                 webCamTextureToMatHelper.Dispose();
+            }
             if (faceLandmarkDetector != null)
+            {
                 faceLandmarkDetector.Dispose();
+            }
         }
 
         void drawMakeup(Mat mat, List<Vector2> p)
@@ -90,7 +104,9 @@ namespace DlibFaceLandmarkDetectorProject
             // Eye shadow: each eye's box, stretched to half its height below and a full height above.
             Texture eyeShadow = getEyeShadowTexture();
             foreach (Rect eye in new[] { bounds(p, 36, 41), bounds(p, 42, 47) })
+            {
                 blend(mat, eyeShadow, eye.x, eye.y - eye.height / 2, eye.xMax, eye.yMax + eye.height);
+            }
 
             // Blush: from jaw point 2 to the inner eye corner 39, and 42 to jaw point 14, up to the eye bottom.
             Texture blush = getBlushTexture();
@@ -103,7 +119,9 @@ namespace DlibFaceLandmarkDetectorProject
             // Head wear: as wide as the jaw (0..16), standing on the brows, keeping the sprite's aspect.
             Texture2D headTexture = getHeadTexture();
             if (headTexture != null && !headSprites.ContainsKey(headTexture.name))
+            {
                 headSprites[headTexture.name] = Sprite.Create(headTexture, new Rect(0, 0, headTexture.width, headTexture.height), new Vector2(0.5f, 0.5f));
+            }
             Sprite head = getHeadSprite();
             if (head != null && head.rect.width >= 1 && head.rect.height >= 1)
             {
@@ -129,7 +147,9 @@ namespace DlibFaceLandmarkDetectorProject
         {
             Texture2D mask = texture as Texture2D;
             if (mask == null || x1 <= x0 || y1 <= y0)
+            {
                 return;
+            }
             Rect src = region ?? new Rect(0, 0, mask.width, mask.height);
             Color32[] m = mask.GetPixels32();
             int xa = System.Math.Max(0, (int)System.Math.Ceiling(x0 - 0.5f)), xb = System.Math.Min(mat.width, (int)System.Math.Ceiling(x1 - 0.5f));
@@ -178,7 +198,9 @@ namespace DlibFaceLandmarkDetectorProject
         {
             Sprite sprite = null;
             if (headTextureIndex >= 0 && headTextureIndex < headTextureNames.Length)
+            {
                 headSprites.TryGetValue(headTextureNames[headTextureIndex], out sprite);
+            }
             return sprite;
         }
 
