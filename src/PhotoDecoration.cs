@@ -468,7 +468,7 @@ public class PhotoDecoration: MonoBehaviour
 				// Icon i is stored as item i-1, so lock checks and onClickItem use zero-based ids.
 				item.name = (i-1).ToString ();
 				item.SetActive (true);
-				tfItem.Find ("Icon").GetComponentInChildren<Image> ().sprite = sp;
+				tfItem.Find ("Icon").GetComponentInChildren<Image> (true).sprite = sp;
 				ScrollRectItemClickHandle hd = item.transform.GetComponent<ScrollRectItemClickHandle> ();
 				if (hd == null) {
 					hd = item.AddComponent<ScrollRectItemClickHandle> ();
