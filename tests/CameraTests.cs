@@ -200,6 +200,14 @@ public class CameraTests
         Frame(true);
         GameObject v = BuildIn().photoTakingOfBuildInEffectsView;
         Player.Run(3);
+        HidesAndShows(v);
+        Opens(v, "box/btn_diy", "DIYEffectScene");
+        Opens(v, "box/btn_photo", "PhotoDecoration");
+    }
+
+    // The strip's down button hides it and swaps in the up button, which shows it again.
+    internal static void HidesAndShows(GameObject v)
+    {
         Host.Tap(v, "box/btn_down");
         Assert.True(v.transform.Find("box/btn_up").gameObject.activeSelf);
         Player.Run(0.5f);
@@ -207,8 +215,6 @@ public class CameraTests
         Assert.True(v.transform.Find("box/btn_down").gameObject.activeSelf);
         Assert.Equal(new[] { 1, 1 }, new[] { Count(v, "hide"), Count(v, "show") });
         Player.Run(0.5f);
-        Opens(v, "box/btn_diy", "DIYEffectScene");
-        Opens(v, "box/btn_photo", "PhotoDecoration");
     }
 
     // After a tap on the camera button: countdown, flash, capture, the saved JPEG and the popup under the canvas.

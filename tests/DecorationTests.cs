@@ -97,6 +97,18 @@ public class DecorationTests
         Player.Step();
     }
 
+    // The panel's back button plays "hide", closes the panel after 0.5 s and turns dragging back on.
+    void BackHides(string panel)
+    {
+        Tap(panel + "/BackButton");
+        Assert.Equal("hide", Trigger(panel));
+        Player.Run(0.4f);
+        Assert.True(Find(panel).activeSelf);
+        Player.Run(0.2f);
+        Assert.False(Find(panel).activeSelf);
+        Assert.True(DragAndScale.usefull);
+    }
+
     string Trigger(string path)
     {
         return Find(path).GetComponent<Animator>().triggers.LastOrDefault();
@@ -272,13 +284,7 @@ public class DecorationTests
 
         Tap("Screen/box/btn_diy");
         Player.Run(0.2f);
-        Tap("popupCanvas/photo/BackButton");
-        Assert.Equal("hide", Trigger("popupCanvas/photo"));
-        Player.Run(0.4f);
-        Assert.True(Find("popupCanvas/photo").activeSelf);
-        Player.Run(0.2f);
-        Assert.False(Find("popupCanvas/photo").activeSelf);
-        Assert.True(DragAndScale.usefull);
+        BackHides("popupCanvas/photo");
     }
 
     [Fact]
@@ -308,13 +314,7 @@ public class DecorationTests
             Assert.Equal(GameData.shareImgBytes, File.ReadAllBytes(line.Substring(line.LastIndexOf(", ") + 2)));
         }
 
-        Tap("Screen/Share/BackButton");
-        Assert.Equal("hide", Trigger("Screen/Share"));
-        Player.Run(0.4f);
-        Assert.True(Find("Screen/Share").activeSelf);
-        Player.Run(0.2f);
-        Assert.False(Find("Screen/Share").activeSelf);
-        Assert.True(DragAndScale.usefull);
+        BackHides("Screen/Share");
 
         // Refused on Android: the failure alert, nothing saved; home from the panel.
         Environment.SetEnvironmentVariable("UNITY_PERMISSION", "denied");

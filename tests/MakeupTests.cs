@@ -81,13 +81,7 @@ public class MakeupTests
         CameraTests.Frame(true);
         GameObject v = Diy().photoTakingOfDIYView;
         Player.Run(1.5f);
-        Host.Tap(v, "box/btn_down");
-        Assert.True(v.transform.Find("box/btn_up").gameObject.activeSelf);
-        Player.Run(0.4f);
-        Host.Tap(v, "box/btn_up");
-        Assert.True(v.transform.Find("box/btn_down").gameObject.activeSelf);
-        Assert.Equal(new[] { 1, 1 }, new[] { CameraTests.Count(v, "hide"), CameraTests.Count(v, "show") });
-        Player.Run(0.4f);
+        CameraTests.HidesAndShows(v);
         CameraTests.Photo(v, "Photo0.png", PopupType.eDiy);
         CameraTests.Opens(v, "box/btn_diy", "BuildInEffectScene");
         CameraTests.Opens(v, "box/btn_photo", "PhotoDecoration");

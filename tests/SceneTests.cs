@@ -9,22 +9,21 @@ public class SceneTests
 {
     static string Active { get { return SceneManager.GetActiveScene().name; } }
 
+    static void OpensHomeAfter<T>(string scene, float seconds) where T : MonoBehaviour
+    {
+        Host.Start(scene);
+        new GameObject(scene).AddComponent<T>();
+        Player.Run(seconds - 0.2f);
+        Assert.Equal(scene, Active);
+        Player.Run(0.4f);
+        Assert.Equal("Home", Active);
+    }
+
     [Fact]
     public void LaunchAndLogoOpenHome()
     {
-        Host.Start("Launch");
-        new GameObject("Launch").AddComponent<LaunchScene>();
-        Player.Run(4.8f);
-        Assert.Equal("Launch", Active);
-        Player.Run(0.4f);
-        Assert.Equal("Home", Active);
-
-        Host.Start("Logo");
-        new GameObject("Logo").AddComponent<LogoScene>();
-        Player.Run(0.9f);
-        Assert.Equal("Logo", Active);
-        Player.Run(0.2f);
-        Assert.Equal("Home", Active);
+        OpensHomeAfter<LaunchScene>("Launch", 5);
+        OpensHomeAfter<LogoScene>("Logo", 1);
     }
 
     [Fact]
