@@ -113,7 +113,6 @@ namespace UnityEngine
             pixels = new Color32[w * h];
         }
 
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
         public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, pixels.Length); }
@@ -260,7 +259,7 @@ namespace UnityEngine
                 string path = url.Substring(7);
                 while (path.StartsWith("//")) path = path.Substring(1);
                 task = Task.FromResult(File.Exists(path) ? File.ReadAllBytes(path) : null);
-                if (task.Result == null) error = "File not found: " + path;
+                if (task.Result == null) Debug.LogError("WWW: file not found: " + path);
             }
             else
             {
@@ -299,16 +298,14 @@ namespace UnityEngine
                     return ms.ToArray();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                error = e.Message;
                 return null;
             }
         }
 
         public bool isDone { get { return task.IsCompleted; } }
         public float progress { get { return isDone ? 1 : total > 0 ? received / (float)total : 0; } }
-        public string error { get; private set; }
         public byte[] bytes { get { return isDone ? task.Result ?? new byte[0] : new byte[0]; } }
 
         public Texture2D texture

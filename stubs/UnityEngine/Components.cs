@@ -73,7 +73,7 @@ namespace UnityEngine
     // Sized to the sprite when added after the sprite is set, as in Unity.
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
         public Vector2 offset;
 
         internal override void OnAdded()

@@ -338,7 +338,6 @@ namespace UnityEngine
         internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { Player.StopCoroutines(this); }
     }
 
     [AttributeUsage(AttributeTargets.All)]

@@ -52,7 +52,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Write(message, LogType.Log); }
-        public static void LogWarning(object message) { Write(message, LogType.Warning); }
         public static void LogError(object message) { Write(message, LogType.Error); }
 
         public static void LogException(Exception exception)
@@ -107,7 +106,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled;
 
         public static int touchCount { get { return touches.Length; } }
-        public static bool GetMouseButton(int button) { return held; }
         public static bool GetMouseButtonDown(int button) { return down; }
         public static bool GetMouseButtonUp(int button) { return up; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
