@@ -229,7 +229,7 @@ public class DecorationTests
         // Two fingers: a quarter turn of their line rotates the sticker, spreading scales it up to 2.5, pinching down to 0.3.
         Mouse(1, 0.5f, true);
         Fingers(200, 200);
-        Assert.Equal(45f, s.eulerAngles.z, 2);
+        Assert.Equal(45f, s.rotation.eulerAngles.z, 2);
         for (int i = 0; i < 40; i++)
         {
             Fingers(5000 + 150 * (i / 2));
