@@ -33,14 +33,15 @@ public class CameraTests
         if (scene != null) scene.GetComponent<WebCamTextureToMatHelper>().Initialize();
     }
 
-    // Lips, left eye and left cheek on the shown frame: the skin under the named mask, or bare (null).
+    // Lips, left eye and left cheek on the frame its renderer shows: the skin under the named mask, or bare (null).
     internal static void Paint(WebCamTextureToMatScene s, string lips, string eye, string cheek)
     {
         string[] masks = { lips, eye, cheek };
         float[] u = { .5f, .3f, .2f }, v = { .22f, .55f, .42f };
+        Texture2D shown = (Texture2D)s.GetComponent<Renderer>().material.mainTexture;
         for (int i = 0; i < 3; i++)
         {
-            Color32 a = s.texture.GetPixels32()[(int)(Box.y + v[i] * Box.height) * 64 + (int)(Box.x + u[i] * Box.width)];
+            Color32 a = shown.GetPixels32()[(int)(Box.y + v[i] * Box.height) * 64 + (int)(Box.x + u[i] * Box.width)];
             Color32 m = masks[i] == null ? Skin : Resources.Load<Texture2D>("mask/BuildIn/" + masks[i]).GetPixels32()[0];
             float e = Math.Abs(Skin.r + (m.r - Skin.r) * m.a / 255f - a.r) + Math.Abs(Skin.g + (m.g - Skin.g) * m.a / 255f - a.g)
                 + Math.Abs(Skin.b + (m.b - Skin.b) * m.a / 255f - a.b);
@@ -132,6 +133,7 @@ public class CameraTests
         v.AddComponent<TakingPhotoOfBuildInEffect>().captureShot = v.transform.Find("Flash").gameObject;
         v.SetActive(true);
         BuildInEffectScene b = new GameObject("Scene").AddComponent<BuildInEffectScene>();
+        b.gameObject.AddComponent<Renderer>();
         b.photoTakingOfBuildInEffectsView = v;
         return b;
     }

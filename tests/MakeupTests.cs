@@ -22,6 +22,7 @@ public class MakeupTests
         v.AddComponent<TakingPhotoOfDiy>().captureShot = v.transform.Find("Flash").gameObject;
         v.SetActive(true);
         DIYEffectScene d = new GameObject("Scene").AddComponent<DIYEffectScene>();
+        d.gameObject.AddComponent<Renderer>();
         d.photoTakingOfDIYView = v;
         return d;
     }

@@ -82,6 +82,7 @@ namespace DlibFaceLandmarkDetectorProject
             if (texture == null || texture.width != mat.width || texture.height != mat.height)
             {
                 texture = new Texture2D(mat.width, mat.height);
+                GetComponent<Renderer>().material.mainTexture = texture;
             }
             texture.SetPixels32(mat.pixels);
             texture.Apply();

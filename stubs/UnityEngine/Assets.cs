@@ -187,6 +187,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        public Texture mainTexture;
     }
 
     public class AudioClip : Object

@@ -45,7 +45,10 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material material;
+        Material _material;
+
+        // A material of its own when none was set, as Unity's renderer makes on first use.
+        public Material material { get { return _material ?? (_material = new Material()); } set { _material = value; } }
     }
 
     public class SpriteRenderer : Renderer
