@@ -112,11 +112,11 @@ public class CameraTests
         return s;
     }
 
-    // An item 100 wide at x from the middle of its parent.
-    internal static GameObject Item(Transform parent, string name, float x)
+    // An item of the strip, placed by the content's grid.
+    internal static GameObject Item(Transform parent, string name)
     {
         GameObject i = Host.Node(parent.gameObject, name);
-        i.AddComponent<RectTransform>().anchoredPosition = new Vector2(x, 0);
+        i.AddComponent<RectTransform>();
         i.AddComponent<Toggle>();
         Host.Node(i, "ItemSelectedParticles");
         Host.Node(i, "ItemClickParticles");
@@ -124,12 +124,12 @@ public class CameraTests
         return i;
     }
 
-    // Filters "0".."3" at world x -150..250: the first three fully in the strip.
+    // Filters "0".."3", 100 wide each from the content's left end: the first three fully in the strip once it is at the left.
     internal static BuildInEffectScene BuildIn()
     {
         GameObject v = View();
         ScrollRect s = Strip(v, "box1/ScrollRect");
-        for (int i = 0; i < 4; i++) Item(s.content, "" + i, 100 * i - 150);
+        for (int i = 0; i < 4; i++) Item(s.content, "" + i);
         v.AddComponent<TakingPhotoOfBuildInEffect>().captureShot = v.transform.Find("Flash").gameObject;
         v.SetActive(true);
         BuildInEffectScene b = new GameObject("Scene").AddComponent<BuildInEffectScene>();
@@ -291,24 +291,24 @@ public class CameraTests
     public void StripScrollsBackLeftWithInputLockedAndOnlyWholeItemsArePickable()
     {
         Host.Start("BuildInEffectScene");
+        Frame(true);
         ScrollRect s = BuildIn().photoTakingOfBuildInEffectsView.GetComponentInChildren<ScrollRect>(true);
         RectTransform content = s.content;
-        Player.Run(0.5f);
+        Toggle[] items = content.GetComponentsInChildren<Toggle>(true);
+        Player.Run(3);
         ScrollRectHelper.instance.ScrollToLeft(s.GetComponent<RectTransform>(), content);
         Assert.Equal(-100, content.anchoredPosition.x);
         Player.Run(0.1f);
         Assert.InRange(content.anchoredPosition.x, -99.9f, -1);
         Assert.False(InputOn);
-        Player.Run(1.5f);
+        Assert.Equal(new[] { false, true, true, false }, items.Select(t => t.interactable));
+        // The scroll sound loops while the strip moves and stops once it comes to rest.
+        Player.Run(0.3f);
+        Assert.True(Playing("Scroll 02"));
+        Player.Run(1.2f);
         Assert.InRange(content.anchoredPosition.x, -0.5f, 0.5f);
         Assert.True(InputOn);
-
-        content.anchoredPosition = new Vector2(-40, 0);
-        s.onValueChanged.Invoke(new Vector2(0.4f, 0));
-        Assert.Equal(new[] { false, true, true, false }, content.GetComponentsInChildren<Toggle>(true).Select(t => t.interactable));
-        Player.Run(5);
-        Assert.True(Playing("Scroll 02"));
-        s.onValueChanged.Invoke(new Vector2(0.4f, 0));
         Assert.False(Playing("Scroll 02"));
+        Assert.Equal(new[] { true, true, true, false }, items.Select(t => t.interactable));
     }
 }

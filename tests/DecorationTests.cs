@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Plugin_Ext;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -54,9 +55,9 @@ public class DecorationTests
         Host.Node(screen, "DIYItemView").AddComponent<Animator>();
         Host.Node(screen, "Share").AddComponent<Animator>();
         Host.Node(screen, "ItemClickedParticle");
-        // No layout here: a wide strip keeps the unplaced items fully in view once it has scrolled left.
+        // 250 wide: of the three 100-wide items the third is half hidden while the strip is at the left.
         ScrollRect sr = Host.Add<ScrollRect>(screen, "DIYItemView/box1/ScrollRect");
-        sr.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(1000, 100);
+        sr.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(250, 100);
         sr.content = Host.Add<RectTransform>(sr.gameObject, "content");
         sr.content.gameObject.AddComponent<GridLayoutGroup>();
         GameObject item = Host.Node(sr.gameObject, "Item");
@@ -162,6 +163,13 @@ public class DecorationTests
             Assert.Equal(new[] { "0", "1", "2" }, Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).name));
             Assert.Equal(new[] { c + "1", c + "2", c + "3" }, Enumerable.Range(0, 3).Select(i => content.GetChild(i).Find("Icon").GetComponent<Image>().sprite.name));
             Player.Run(2.2f);
+            if (c == "Photo")
+            {
+                // The half-hidden frame is refused until the strip is dragged to its right end.
+                Tap(Items + "2");
+                Assert.Null(deco.frame.GetComponent<SpriteRenderer>().sprite);
+                content.GetComponent<RectTransform>().anchoredPosition = new Vector2(-50, 0);
+            }
             Tap(Items + (c == "Photo" ? "2" : "0"));
             if (c != "Photo")
             {
@@ -290,8 +298,13 @@ public class DecorationTests
     [Fact]
     public void SaveAndShareCapturesTheFrameSavesItAndHandsItOn()
     {
-        Host.Start("PhotoDecoration");
-        Lay(new Texture2D(8, 6));
+        // The plug-in bridge is up before the screen, as in the app; a screen from an earlier start must not keep this one from saving.
+        for (int i = 0; i < 2; i++)
+        {
+            Host.Start("PhotoDecoration");
+            Assert.NotNull(PluginManager.Instance);
+            Lay(new Texture2D(8, 6));
+        }
         Tap("Screen/box/downloadbutton");
         Assert.False(DragAndScale.usefull);
         // LeftBottom to RightTop spans 4 x 3 units, 384 x 288 px.

@@ -17,7 +17,7 @@ public class MakeupTests
             "box1/GameObject/headwear_1", "box1/GameObject/blusher_1");
         Host.Add<Animator>(v, "DIYItemView");
         ScrollRect s = CameraTests.Strip(v, "DIYItemView/box1/ScrollRect");
-        Host.Add<Image>(CameraTests.Item(s.transform, "Item", 0), "Icon");
+        Host.Add<Image>(CameraTests.Item(s.transform, "Item"), "Icon");
         Host.Node(v.transform.parent.gameObject, "Particles");
         v.AddComponent<TakingPhotoOfDiy>().captureShot = v.transform.Find("Flash").gameObject;
         v.SetActive(true);

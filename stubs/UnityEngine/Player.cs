@@ -43,8 +43,8 @@ namespace UnityEngine
         // Clears the whole player and opens the first scene, as a fresh start of the app.
         public static void Reset(string firstScene = "Launch")
         {
-            foreach (GameObject go in objects.ToArray()) DestroyNow(go);
-            objects.Clear();
+            // Objects made while the old ones are destroyed go too.
+            while (objects.Count > 0) foreach (GameObject go in objects.ToArray()) DestroyNow(go);
             routines.Clear();
             destroyQueue.Clear();
             pendingLoads.Clear();

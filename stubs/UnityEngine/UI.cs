@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI: events, the EventSystem and the uGUI widgets the screens use (no layout, no drawing).
+// Stand-in for Unity's UI: events, the EventSystem and the uGUI widgets the screens use (grid layout only, no drawing).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -92,18 +92,61 @@ namespace UnityEngine.UI
         public float size;
     }
 
-    public class ScrollRect : Behaviour
+    // Its own rect is the viewport; each frame a move of the content raises onValueChanged with the normalized position.
+    public class ScrollRect : MonoBehaviour
     {
         public class ScrollRectEvent : Events.UnityEvent<Vector2> { }
 
         public RectTransform content;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+
+        Vector3 lastMin, lastMax;
+
+        void Update()
+        {
+            RectTransform view = GetComponent<RectTransform>();
+            if (content == null || view == null) return;
+            Vector3[] v = new Vector3[4], c = new Vector3[4];
+            view.GetWorldCorners(v);
+            content.GetWorldCorners(c);
+            if (c[0] == lastMin && c[2] == lastMax) return;
+            lastMin = c[0];
+            lastMax = c[2];
+            onValueChanged.Invoke(new Vector2(Normalized(v[0].x, v[2].x, c[0].x, c[2].x), Normalized(v[0].y, v[2].y, c[0].y, c[2].y)));
+        }
+
+        // 0 with the content's low end shown, 1 with its high end; a content no bigger than the view gives 0 or 1.
+        static float Normalized(float viewMin, float viewMax, float contentMin, float contentMax)
+        {
+            float range = (contentMax - contentMin) - (viewMax - viewMin);
+            if (range <= 0.0001f) return viewMin > contentMin ? 1 : 0;
+            return (viewMin - contentMin) / range;
+        }
     }
 
-    public class GridLayoutGroup : Behaviour
+    // Each frame puts the active children in cells from the upper-left corner, left to right, as many to a row as fit.
+    public class GridLayoutGroup : MonoBehaviour
     {
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing;
+
+        void Update()
+        {
+            RectTransform rt = GetComponent<RectTransform>();
+            if (rt == null) return;
+            float stepX = cellSize.x + spacing.x, stepY = cellSize.y + spacing.y;
+            int perRow = stepX > 0 ? Math.Max(1, (int)((rt.rect.width + spacing.x + 0.001f) / stepX)) : int.MaxValue;
+            int i = 0;
+            for (int n = 0; n < transform.childCount; n++)
+            {
+                RectTransform cell = transform.GetChild(n) as RectTransform;
+                if (cell == null || !cell.gameObject.activeSelf) continue;
+                cell.anchorMin = cell.anchorMax = new Vector2(0, 1);
+                cell.sizeDelta = cellSize;
+                cell.anchoredPosition = new Vector2(i % perRow * stepX + cellSize.x * cell.pivot.x, -(i / perRow * stepY + cellSize.y * (1 - cell.pivot.y)));
+                i++;
+            }
+        }
     }
 
     public class CanvasScaler : Behaviour
