@@ -104,10 +104,9 @@ namespace UnityEngine.UI
 
         void Update()
         {
-            RectTransform view = GetComponent<RectTransform>();
-            if (content == null || view == null) return;
+            if (content == null) return;
             Vector3[] v = new Vector3[4], c = new Vector3[4];
-            view.GetWorldCorners(v);
+            GetComponent<RectTransform>().GetWorldCorners(v);
             content.GetWorldCorners(c);
             if (c[0] == lastMin && c[2] == lastMax) return;
             lastMin = c[0];
@@ -132,15 +131,13 @@ namespace UnityEngine.UI
 
         void Update()
         {
-            RectTransform rt = GetComponent<RectTransform>();
-            if (rt == null) return;
             float stepX = cellSize.x + spacing.x, stepY = cellSize.y + spacing.y;
-            int perRow = stepX > 0 ? Math.Max(1, (int)((rt.rect.width + spacing.x + 0.001f) / stepX)) : int.MaxValue;
+            int perRow = Math.Max(1, (int)((GetComponent<RectTransform>().rect.width + spacing.x + 0.001f) / stepX));
             int i = 0;
             for (int n = 0; n < transform.childCount; n++)
             {
-                RectTransform cell = transform.GetChild(n) as RectTransform;
-                if (cell == null || !cell.gameObject.activeSelf) continue;
+                RectTransform cell = (RectTransform)transform.GetChild(n);
+                if (!cell.gameObject.activeSelf) continue;
                 cell.anchorMin = cell.anchorMax = new Vector2(0, 1);
                 cell.sizeDelta = cellSize;
                 cell.anchoredPosition = new Vector2(i % perRow * stepX + cellSize.x * cell.pivot.x, -(i / perRow * stepY + cellSize.y * (1 - cell.pivot.y)));
