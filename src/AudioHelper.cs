@@ -17,8 +17,8 @@ public class AudioHelper
         if (_ac != null)
         {
             _length = _ac.length;
+            Resources.UnloadAsset(_ac);
         }
-        Resources.UnloadAsset(_ac);
         return _length;
     }
 

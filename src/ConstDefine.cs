@@ -155,7 +155,7 @@ public class ConstDefine {
     /// <summary>
     /// 锁定倒计时拍照时的点击事件时间
     /// </summary>
-    public const float LOCK_SCREEN_TIME_TAKE_PHOTO = 6;
+    public const float LOCK_SCREEN_TIME_TAKE_PHOTO = 6.5f;
 
     /// <summary>
     /// Seconds before the strip scrolls back to the left after the boxes open or close.

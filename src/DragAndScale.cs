@@ -115,7 +115,7 @@ public class DragAndScale : MonoBehaviour
             }
 
             lastPosition = Input.mousePosition;
-            RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+            RaycastHit2D hit = Physics2D.Raycast(renderCamera.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
             if (hit.collider != null)
             {
                 Selected(hit.collider.transform);

@@ -68,7 +68,10 @@ public class PhotoAlbumUI : MonoBehaviour
             // before going on.
             WWW www = new WWW("file:///" + file);
             yield return www;
-            Sprite sp = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), Vector2.zero);
+            // Each read of www.texture makes a new texture, so it is read once.
+            Texture2D texture = www.texture;
+            Sprite sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+            www.Dispose();
             switch (idx)
             {
                 case 1:

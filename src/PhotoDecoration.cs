@@ -514,6 +514,7 @@ public class PhotoDecoration: MonoBehaviour
 
 		Texture2D texture = Capture ();
 		byte[] m_bytes = texture.EncodeToJPG (90);
+		Destroy (texture);
 		GameData.shareImgBytes = m_bytes;
 
 		PluginManager.Instance.OnPermissionAction = (bool value, string code) => {

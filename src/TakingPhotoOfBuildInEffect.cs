@@ -153,6 +153,12 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         InitScrollItems();
     }
 
+    void OnDestroy()
+    {
+        PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+        PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
+    }
+
     public void OnCloseVedio(AdType adType)
     {
         if (adType == AdType.kADTypeVideo)
@@ -478,8 +484,8 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         animator.SetTrigger("hideAll");
         AudioManager.Instance.PlaySoundEffect(ConstDefine.SOUND_EFFECT_HIDE, 1, 0);
         float photoAnimTime = 2.5f;
-        // The countdown waits 6 minus 2.5 = 3.5 seconds; the remaining 2.5 covers the photo
-        // reveal, matching LOCK_SCREEN_TIME_TAKE_PHOTO of 6 in total.
+        // The countdown waits 6 minus 2.5 = 3.5 seconds; with the 0.5-second flash and the 2.5 of
+        // the photo reveal, that matches LOCK_SCREEN_TIME_TAKE_PHOTO of 6.5 in total.
         yield return new WaitForSeconds(6 - photoAnimTime);
         animTransform.gameObject.SetActive(false);
         AudioManager.Instance.StopMusicByPath(ConstDefine.SOUND_EFFECT_COUNT_DOWN);
@@ -505,11 +511,14 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         yield return new WaitForEndOfFrame();
         Texture2D texture = Capture();
         topCanvas.planeDistance = oldPlaneDistance;
+        // The last photo's texture and sprite give way to this one's.
+        Destroy(GameData.instance.capturedTexture);
         GameData.instance.capturedTexture = texture;//记录显示最近照片
 
         Rect rect = new Rect(0, 0, texture.width, texture.height);
         Sprite sprite = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f));
         Image image = photo.GetComponent<Image>();
+        Destroy(image.overrideSprite);
         image.overrideSprite = sprite;
         m_bytes = texture.EncodeToJPG(90);
         m_tempPath = SaveToLocal();

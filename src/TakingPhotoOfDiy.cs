@@ -100,10 +100,15 @@ public class TakingPhotoOfDiy : MonoBehaviour
             AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_open");
         }, 0);
         
-        // These handlers are added to the plugin's events and are not removed in the shown code,
-        // so they remain registered after this object is gone.
+        // These handlers are added to the plugin's events and removed in OnDestroy.
         PluginManager.Instance.OnAdsRemoveHandler += OnCloseVedio;
         PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
+    }
+
+    void OnDestroy()
+    {
+        PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+        PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
     }
 
     public void OnCloseVedio(AdType adType)
@@ -588,13 +593,13 @@ public class TakingPhotoOfDiy : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs the whole photo sequence as a coroutine; the screen lock of 6 seconds matches the
-    /// 6-second budget split across the waits below (3.5 countdown + 0.5 flash + 2.5 photo
-    /// animation), so changing any wait should keep the lock at least as long as their sum.
+    /// Runs the whole photo sequence as a coroutine; the screen lock of 6.5 seconds matches the
+    /// waits below (3.5 countdown + 0.5 flash + 2.5 photo animation), so changing any wait should
+    /// keep the lock at least as long as their sum.
     /// </summary>
     IEnumerator TakePhoto()
     {
-        UIManager.instance.LockScreen(6);
+        UIManager.instance.LockScreen(6.5f);
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2");
         var animTransform = transform.Find("CountDownCommon");
         animTransform.gameObject.SetActive(true);
@@ -603,8 +608,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         animator2.SetTrigger("hide");
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_close");
         var photoAnimTime = 2.5f;
-        // Countdown portion is the 6-second total minus photoAnimTime, e.g. 6 - 2.5 = 3.5 seconds,
-        // so the later wait of photoAnimTime brings the whole sequence back to 6.
+        // Countdown portion is 6 seconds minus photoAnimTime, e.g. 6 - 2.5 = 3.5 seconds; with the
+        // 0.5-second flash and the later wait of photoAnimTime the sequence takes 6.5.
         yield return new WaitForSeconds(6 - photoAnimTime);
         animTransform.gameObject.SetActive(false);
         AudioManager.Instance.StopMusicByPath("Sounds/SoundEffects/Countdown_ok");
@@ -637,10 +642,13 @@ public class TakingPhotoOfDiy : MonoBehaviour
         yield return new WaitForEndOfFrame();
         Texture2D texture = Capture();
         canvas.planeDistance = planeDistance;
+        // The last photo's texture and sprite give way to this one's.
+        Destroy(GameData.instance.capturedTexture);
         GameData.instance.capturedTexture = texture;
         var rect = new Rect(0, 0, texture.width, texture.height);
         Sprite sprite = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f));
         var image = photo.GetComponent<Image>();
+        Destroy(image.overrideSprite);
         image.overrideSprite = sprite;
 
         // JPEG quality 90 on a 0 to 100 scale; the bytes are written to disk while the popup

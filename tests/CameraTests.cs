@@ -193,6 +193,11 @@ public class CameraTests
         Assert.False(camera.IsPlaying() || Playing("funny-loop"));
         PluginManager.Instance.OnAdsRemoveHandler(AdType.kADTypeVideo);
         Assert.True(camera.IsPlaying() && Playing("funny-loop"));
+        // Leaving the scene takes its ad handlers with it.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
+        Player.Step();
+        Assert.Null(PluginManager.Instance.OnAdsShowHandler);
+        Assert.Null(PluginManager.Instance.OnAdsRemoveHandler);
     }
 
     [Fact]

@@ -274,10 +274,13 @@ public class DecorationTests
         }
         Lay(null);
         Assert.True(Find("Screen/guidePhotoSelect").activeSelf);
+        int textures = Resources.FindObjectsOfTypeAll<Texture2D>().Length;
         Tap("Screen/box/btn_diy");
         Assert.False(Find("Screen/guidePhotoSelect").activeSelf);
         Assert.False(DragAndScale.usefull);
         Player.Run(0.3f);
+        // One texture a photo.
+        Assert.Equal(textures + 4, Resources.FindObjectsOfTypeAll<Texture2D>().Length);
         Assert.Equal(new[] { 14, 13, 12, 11 }, Enumerable.Range(1, 4).Select(i => Find("popupCanvas/photo/PhotoBox" + i + "/PhotoBox2").GetComponent<Image>().sprite.texture.width));
 
         Transform photo = deco.photo.transform;
@@ -305,8 +308,10 @@ public class DecorationTests
             Assert.NotNull(PluginManager.Instance);
             Lay(new Texture2D(8, 6));
         }
+        int textures = Resources.FindObjectsOfTypeAll<Texture2D>().Length;
         Tap("Screen/box/downloadbutton");
         Assert.False(DragAndScale.usefull);
+        Assert.Equal(textures, Resources.FindObjectsOfTypeAll<Texture2D>().Length);
         // LeftBottom to RightTop spans 4 x 3 units, 384 x 288 px.
         Texture2D shot = new Texture2D(2, 2);
         Assert.True(shot.LoadImage(GameData.shareImgBytes));

@@ -86,6 +86,9 @@ public class MakeupTests
         CameraTests.Photo(v, "Photo0.png", PopupType.eDiy);
         CameraTests.Opens(v, "box/btn_diy", "BuildInEffectScene");
         CameraTests.Opens(v, "box/btn_photo", "PhotoDecoration");
+        Player.Step();
+        Assert.Null(Plugin_Ext.PluginManager.Instance.OnAdsShowHandler);
+        Assert.Null(Plugin_Ext.PluginManager.Instance.OnAdsRemoveHandler);
     }
 
     [Fact]

@@ -43,6 +43,13 @@ namespace DlibFaceLandmarkDetectorProject
             PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
         }
 
+        void OnDestroy()
+        {
+            base.OnDestroy();
+            PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+            PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
+        }
+
         public void OnCloseVedio(AdType adType)
         {
             if (adType == AdType.kADTypeVideo)

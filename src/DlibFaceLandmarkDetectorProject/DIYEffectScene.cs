@@ -44,12 +44,18 @@ namespace DlibFaceLandmarkDetectorProject
                 showCrosspromoAds = false;
             }
 
-            // Handlers are added on every Start and no removal is shown, so entering the scene
-            // again can register them more than once.
+            // Added on every Start and removed in OnDestroy, so each visit registers them once.
             PluginManager.Instance.OnAdsRemoveHandler += OnCloseVedio;
 
             PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
            
+        }
+
+        void OnDestroy()
+        {
+            base.OnDestroy();
+            PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+            PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
         }
 
         public void OnCloseVedio(AdType adType)

@@ -52,6 +52,12 @@ namespace UnityEngine
 
         public static void UnloadAsset(Object asset) { }
 
+        // Every live object of the type: the scenes' objects and their components, and the assets loaded or made.
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Player.Live().SelectMany(go => go.components.Prepend<Object>(go)).Concat(Player.assets).OfType<T>().ToArray();
+        }
+
         static T LoadFile<T>(string file) where T : Object
         {
             string key = file + "|" + (typeof(T) == typeof(Sprite) ? "sprite" : "asset");
@@ -250,7 +256,6 @@ namespace UnityEngine
     {
         Task<byte[]> task;
         long received, total;
-        Texture2D _texture;
 
         public WWW(string url)
         {
@@ -308,17 +313,18 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1 : total > 0 ? received / (float)total : 0; } }
         public byte[] bytes { get { return isDone ? task.Result ?? new byte[0] : new byte[0]; } }
 
+        // Each read makes a new texture, as in Unity.
         public Texture2D texture
         {
             get
             {
-                if (_texture == null)
-                {
-                    _texture = new Texture2D(2, 2);
-                    _texture.LoadImage(bytes);
-                }
-                return _texture;
+                Texture2D t = new Texture2D(2, 2);
+                t.LoadImage(bytes);
+                return t;
             }
         }
+
+        // Lets go of the downloaded data.
+        public void Dispose() { task = Task.FromResult<byte[]>(null); }
     }
 }

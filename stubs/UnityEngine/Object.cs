@@ -12,6 +12,9 @@ namespace UnityEngine
         internal bool destroyed;
         string _name = string.Empty;
 
+        // Assets (textures, sprites, materials, clips) stay in memory until destroyed, as Unity's native objects do.
+        public Object() { if (!(this is GameObject) && !(this is Component)) Player.assets.Add(this); }
+
         public virtual string name { get { return _name; } set { _name = value; } }
 
         internal Object CloneShallow() { return (Object)MemberwiseClone(); }
@@ -40,7 +43,9 @@ namespace UnityEngine
                 GameObject copy = Player.Clone(c.gameObject);
                 return copy.components[c.gameObject.components.IndexOf(c)] as T;
             }
-            return (T)original.CloneShallow();
+            T asset = (T)original.CloneShallow();
+            Player.assets.Add(asset);
+            return asset;
         }
     }
 

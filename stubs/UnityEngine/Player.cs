@@ -32,6 +32,7 @@ namespace UnityEngine
         static List<GameObject> objects = new List<GameObject>();
         static List<Routine> routines = new List<Routine>();
         static List<Object> destroyQueue = new List<Object>();
+        internal static List<Object> assets = new List<Object>();
         static List<AsyncOperation> pendingLoads = new List<AsyncOperation>();
         static string pendingScene;
         static SceneData keptScene = new SceneData("DontDestroyOnLoad");
@@ -47,6 +48,7 @@ namespace UnityEngine
             while (objects.Count > 0) foreach (GameObject go in objects.ToArray()) DestroyNow(go);
             routines.Clear();
             destroyQueue.Clear();
+            assets.Clear();
             pendingLoads.Clear();
             pendingScene = null;
             scenes.Clear();
@@ -195,6 +197,12 @@ namespace UnityEngine
         static void DestroyNow(Object obj)
         {
             if (obj.destroyed) return;
+            if (!(obj is Component) && !(obj is GameObject))
+            {
+                obj.destroyed = true;
+                assets.Remove(obj);
+                return;
+            }
             if (obj is Component comp && !(obj is Transform))
             {
                 comp.destroyed = true;
