@@ -209,9 +209,6 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// 1.12
-    /// </summary>
     public void OnTakingPhotoOfDiyBtn()
     {
         AudioManager.Instance.PlaySoundEffect(ConstDefine.SOUND_EFFECT_BUTTON_CLICK_2, 1, 0);
@@ -219,9 +216,6 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         UIManager.OpenTakingPhotoOfDIY();
     }
 
-    /// <summary>
-    /// 1.12
-    /// </summary>
     public void OnPhotoDecorationBtn()
     {
         AudioManager.Instance.PlaySoundEffect(ConstDefine.SOUND_EFFECT_BUTTON_CLICK_2, 1, 0);
@@ -229,9 +223,6 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         UIManager.OpenPhotoDecorationScene();
     }
 
-    /// <summary>
-    /// 1.12
-    /// </summary>
     public void OnScrollRectControlBtn()
     {
         AudioManager.Instance.PlaySoundEffect(ConstDefine.SOUND_EFFECT_BUTTON_CLICK_2, 1, 0);
@@ -290,7 +281,6 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
     }
 
     /// <summary>
-    /// 1.12
     /// 添加滚动条改变值监听，监听滚动事件，对说话动画和选中特效效果做处理
     /// </summary>
     /// <param name="v2"></param>
@@ -412,17 +402,11 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         itemClickParticle.SetActive(true);
     }
 
-    /// <summary>
-    /// 1.12
-    /// </summary>
     public void OnTakingPhotoBtn()
     {
         StartCoroutine(TakePhoto());
     }
 
-    /// <summary>
-    /// 1.12
-    /// </summary>
     public void OnShowBoxBtn()
     {
         showAll = true;
