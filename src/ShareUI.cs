@@ -11,7 +11,7 @@ public class ShareUI : MonoBehaviour
 	Button backBtn;
 	Button homeBtn;
 	Button facebookBtn;
-	Button instogramBtn;
+	Button instagramBtn;
 	Button twitterBtn;
 	Button emailBtn;
 
@@ -27,12 +27,12 @@ public class ShareUI : MonoBehaviour
 		homeBtn = transform.Find ("HomeButton").GetComponent<Button> ();
 
 		facebookBtn = transform.Find ("BtnFaceBook").GetComponent<Button> ();
-		instogramBtn = transform.Find ("BtnInstogrom").GetComponent<Button> ();
+		instagramBtn = transform.Find ("BtnInstogrom").GetComponent<Button> ();
 		twitterBtn = transform.Find ("BtnTwitter").GetComponent<Button> ();
 		emailBtn = transform.Find ("BtnEmail").GetComponent<Button> ();
 
 		facebookBtn.onClick.AddListener (OnFaceBookBtn);
-		instogramBtn.onClick.AddListener (OnInstogramBtn);
+		instagramBtn.onClick.AddListener (OnInstagramBtn);
 		twitterBtn.onClick.AddListener (OnTwitterBtn);
 		emailBtn.onClick.AddListener (OnEmailBtn);
 
@@ -64,7 +64,7 @@ public class ShareUI : MonoBehaviour
 		PluginManager.Instance.sharePlugin.ShareToFacebook (string.Empty, SaveImage (GameData.shareImgBytes));
 	}
 
-	void OnInstogramBtn()
+	void OnInstagramBtn()
 	{
 		// Instagram takes the raw bytes; the other targets get a file path from SaveImage.
 		Plugin_Ext.PluginManager.Instance.sharePlugin.ShareToInstagram (string.Empty, GameData.shareImgBytes);

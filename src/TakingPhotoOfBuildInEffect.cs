@@ -144,7 +144,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         //默认吼用户放人脸
         UrgeUserFace();
 
-        PluginManager.Instance.OnAdsRemoveHandler += OnCloseVedio;
+        PluginManager.Instance.OnAdsRemoveHandler += OnCloseVideo;
         PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
     }
 
@@ -155,11 +155,11 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
 
     void OnDestroy()
     {
-        PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+        PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVideo;
         PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
     }
 
-    public void OnCloseVedio(AdType adType)
+    public void OnCloseVideo(AdType adType)
     {
         if (adType == AdType.kADTypeVideo)
         {

@@ -49,7 +49,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         blusherBtn = transform.Find("box1/GameObject/blusher_1").GetComponent<Button>();
         eyeShadowBtn.onClick.AddListener(OnEyeShadowBtn);
         rougeBtn.onClick.AddListener(OnRougeBtn);
-        headWearBtn.onClick.AddListener(OnheadWearBtn);
+        headWearBtn.onClick.AddListener(OnHeadWearBtn);
         blusherBtn.onClick.AddListener(OnBlusherBtn);
         
         hideBtn = transform.Find("box/btn_down").GetComponent<Button>();
@@ -101,17 +101,17 @@ public class TakingPhotoOfDiy : MonoBehaviour
         }, 0);
         
         // These handlers are added to the plugin's events and removed in OnDestroy.
-        PluginManager.Instance.OnAdsRemoveHandler += OnCloseVedio;
+        PluginManager.Instance.OnAdsRemoveHandler += OnCloseVideo;
         PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
     }
 
     void OnDestroy()
     {
-        PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+        PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVideo;
         PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
     }
 
-    public void OnCloseVedio(AdType adType)
+    public void OnCloseVideo(AdType adType)
     {
         if(adType == AdType.kADTypeVideo )
         {
@@ -167,11 +167,11 @@ public class TakingPhotoOfDiy : MonoBehaviour
         }, 1);
     }
 
-    void OnheadWearBtn()
+    void OnHeadWearBtn()
     {
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Click");
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_open");
-        Debug.Log("Clicked OnheadWearBtn");
+        Debug.Log("Clicked OnHeadWearBtn");
         GameData.instance.itemType = ItemType.eDiyHeadWear;
         
         firstItemsView.gameObject.SetActive(false);

@@ -105,14 +105,14 @@ public class UIManager : MonoBehaviour
         instance.OpenScene("PhotoDecoration", delayTime, syncOpen);
     }
 
-    public static void OpenTakingPhotoOfBuildinEffects(float delayTime = 0f, bool syscOpen = false)
+    public static void OpenTakingPhotoOfBuildinEffects(float delayTime = 0f, bool syncOpen = false)
     {
-        instance.OpenScene("BuildInEffectScene", delayTime, syscOpen);
+        instance.OpenScene("BuildInEffectScene", delayTime, syncOpen);
     }
 
-    public static void OpenTakingPhotoOfDIY(float delayTime = 0f, bool syscOpen = false)
+    public static void OpenTakingPhotoOfDIY(float delayTime = 0f, bool syncOpen = false)
     {
-        instance.OpenScene("DIYEffectScene", delayTime, syscOpen);
+        instance.OpenScene("DIYEffectScene", delayTime, syncOpen);
     }
 
     public static void ShowShoppingUI(Transform canvas)
@@ -215,7 +215,7 @@ public class UIManager : MonoBehaviour
         Transform childTran = null;
         // Count is read once; Destroy is deferred to the end of the frame, so GetChild indices
         // stay valid during the loop.
-        for(int i = 0, lenght = transform.childCount; i < lenght; ++i)
+        for(int i = 0, length = transform.childCount; i < length; ++i)
         {
             childTran = transform.GetChild(i);
             GameObject.Destroy(childTran.gameObject);

@@ -39,18 +39,18 @@ namespace DlibFaceLandmarkDetectorProject
 				showCrosspromoAds = false;
 			}
 
-            PluginManager.Instance.OnAdsRemoveHandler += OnCloseVedio;
+            PluginManager.Instance.OnAdsRemoveHandler += OnCloseVideo;
             PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
         }
 
         void OnDestroy()
         {
             base.OnDestroy();
-            PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+            PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVideo;
             PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
         }
 
-        public void OnCloseVedio(AdType adType)
+        public void OnCloseVideo(AdType adType)
         {
             if (adType == AdType.kADTypeVideo)
             {

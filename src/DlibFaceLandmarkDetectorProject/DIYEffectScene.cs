@@ -45,7 +45,7 @@ namespace DlibFaceLandmarkDetectorProject
             }
 
             // Added on every Start and removed in OnDestroy, so each visit registers them once.
-            PluginManager.Instance.OnAdsRemoveHandler += OnCloseVedio;
+            PluginManager.Instance.OnAdsRemoveHandler += OnCloseVideo;
 
             PluginManager.Instance.OnAdsShowHandler += OnAdsShow;
            
@@ -54,11 +54,11 @@ namespace DlibFaceLandmarkDetectorProject
         void OnDestroy()
         {
             base.OnDestroy();
-            PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVedio;
+            PluginManager.Instance.OnAdsRemoveHandler -= OnCloseVideo;
             PluginManager.Instance.OnAdsShowHandler -= OnAdsShow;
         }
 
-        public void OnCloseVedio(AdType adType)
+        public void OnCloseVideo(AdType adType)
         {
             if(adType == AdType.kADTypeVideo)
             {
