@@ -21,7 +21,7 @@ public class Loading : MonoBehaviour
     public Text loadingTips;
     private string originText = string.Empty;
 
-    private float loadingTime1;
+    private float elapsedTime;
 
     private void Awake()
     {
@@ -72,8 +72,8 @@ public class Loading : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        loadingTime1 += Time.deltaTime;
+        elapsedTime += Time.deltaTime;
         // originText is read once in Awake as a format string; {0} receives elapsed seconds.
-        loadingTips.text = string.Format(originText, loadingTime1);
+        loadingTips.text = string.Format(originText, elapsedTime);
     }
 }

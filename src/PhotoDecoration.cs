@@ -25,8 +25,8 @@ public class PhotoDecoration: MonoBehaviour
 
 	bool show = true;
 
-	Animator animator1;
-	Animator animator2;
+	Animator animator;
+	Animator secondItemsAnimator;
 
 	Transform firstItemsView;
 	Transform secondItemsView;
@@ -81,8 +81,8 @@ public class PhotoDecoration: MonoBehaviour
 		hideBtn.gameObject.SetActive (true);
 		showBtn.gameObject.SetActive (false);
 
-		animator1 = GetComponent<Animator>();
-		animator2 = transform.Find("DIYItemView").GetComponent<Animator>();
+		animator = GetComponent<Animator>();
+		secondItemsAnimator = transform.Find("DIYItemView").GetComponent<Animator>();
 
 		firstItemsView = transform.Find("box1");
 		secondItemsView = transform.Find("DIYItemView");
@@ -179,8 +179,8 @@ public class PhotoDecoration: MonoBehaviour
 		firstItemsView.gameObject.SetActive (false);
 		secondItemsView.gameObject.SetActive (true);
 
-		animator1.SetTrigger ("hide");
-		animator2.SetTrigger ("show");
+		animator.SetTrigger ("hide");
+		secondItemsAnimator.SetTrigger ("show");
 
 		ScrollToLeft ();
 	}
@@ -194,8 +194,8 @@ public class PhotoDecoration: MonoBehaviour
 		InitItems();
 		firstItemsView.gameObject.SetActive(false);
 		secondItemsView.gameObject.SetActive(true);
-		animator1.SetTrigger ("hide");
-		animator2.SetTrigger ("show");
+		animator.SetTrigger ("hide");
+		secondItemsAnimator.SetTrigger ("show");
 
 		ScrollToLeft ();
 	}
@@ -209,8 +209,8 @@ public class PhotoDecoration: MonoBehaviour
 		InitItems();
 		firstItemsView.gameObject.SetActive(false);
 		secondItemsView.gameObject.SetActive(true);
-		animator1.SetTrigger ("hide");
-		animator2.SetTrigger ("show");
+		animator.SetTrigger ("hide");
+		secondItemsAnimator.SetTrigger ("show");
 
 		ScrollToLeft ();
 	}
@@ -224,8 +224,8 @@ public class PhotoDecoration: MonoBehaviour
 		InitItems();
 		firstItemsView.gameObject.SetActive(false);
 		secondItemsView.gameObject.SetActive(true);
-		animator1.SetTrigger ("hide");
-		animator2.SetTrigger ("show");
+		animator.SetTrigger ("hide");
+		secondItemsAnimator.SetTrigger ("show");
 
 		ScrollToLeft ();
 	}
@@ -269,16 +269,16 @@ public class PhotoDecoration: MonoBehaviour
 		AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2", 1);
 		UIManager.instance.LockScreen (0.3f);
 		if (show) {
-			animator1.SetTrigger ("hide");
-			animator2.SetTrigger ("hide");
+			animator.SetTrigger ("hide");
+			secondItemsAnimator.SetTrigger ("hide");
 
 			show = false;
 			AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_close",1f);
 			hideBtn.gameObject.SetActive (false);
 			showBtn.gameObject.SetActive (true);
 		} else {
-			animator1.SetTrigger ("show");
-			animator2.SetTrigger ("show");
+			animator.SetTrigger ("show");
+			secondItemsAnimator.SetTrigger ("show");
 
 			AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_open",1f);
 			show = true;
@@ -292,7 +292,7 @@ public class PhotoDecoration: MonoBehaviour
 	{
 		AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2", 1);
 		UIManager.instance.LockScreen (0.3f);
-		animator1.SetTrigger ("show");
+		animator.SetTrigger ("show");
 		firstItemsView.gameObject.SetActive (true);
 		secondItemsView.gameObject.SetActive (false);
 		AudioManager.Instance.PlaySoundEffect ("Sounds/SoundEffects/pop_up_open",1f);
@@ -513,9 +513,9 @@ public class PhotoDecoration: MonoBehaviour
 		yield return new WaitForEndOfFrame ();
 
 		Texture2D texture = Capture ();
-		byte[] m_bytes = texture.EncodeToJPG (90);
+		byte[] bytes = texture.EncodeToJPG (90);
 		Destroy (texture);
-		GameData.shareImgBytes = m_bytes;
+		GameData.shareImgBytes = bytes;
 
 		PluginManager.Instance.OnPermissionAction = (bool value, string code) => {
 			
@@ -523,7 +523,7 @@ public class PhotoDecoration: MonoBehaviour
 			{
 				// Saving begins only after permission is granted. On other platforms a refusal
 				// shows nothing here.
-				PluginManager.Instance.sharePlugin.SaveImage("CandyMirrorMakeover",m_bytes,m_bytes.Length);
+				PluginManager.Instance.sharePlugin.SaveImage("CandyMirrorMakeover",bytes,bytes.Length);
 			} else if (Application.platform == RuntimePlatform.Android)
 			{
 				OnImageSaveFailed ();

@@ -39,7 +39,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
     /// <summary>
     /// 照相界面动画
     /// </summary>
-    private Animator animator2;
+    private Animator faceFrameAnimator;
 
     /// <summary>
     /// 一共有多少个滤镜
@@ -105,7 +105,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         // Set before the strip is built so other scripts can reach this view during Awake.
         instance = this;
         animator = transform.GetComponent<Animator>();
-        animator2 = transform.parent.Find("PhotoTakingView").GetComponent<Animator>();
+        faceFrameAnimator = transform.parent.Find("PhotoTakingView").GetComponent<Animator>();
         takingPhotoOfDiyBtn = transform.Find("box/btn_diy").GetComponent<Button>();
         photoDecorationBtn = transform.Find("box/btn_photo").GetComponent<Button>();
         itemsDownBtn = transform.Find("box/btn_down").GetComponent<Button>();
@@ -547,7 +547,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         AudioManager.Instance.PlaySoundEffect(ConstDefine.SOUND_RECOGNITION, 1, 0); //人脸识别效果声音
         // Recognition hides the face frame and opens the panels only if they are not already
         // shown; UrgeUserFace does the reverse.
-        animator2.SetTrigger("out");
+        faceFrameAnimator.SetTrigger("out");
         if (!showAll)
         {
             OnShowBoxBtn();
@@ -557,7 +557,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
     public void UrgeUserFace()
     {
         AudioManager.Instance.PlayMusic(ConstDefine.SOUND_DU_DU_DU, 1, true, false);
-        animator2.SetTrigger("in");
+        faceFrameAnimator.SetTrigger("in");
 
         if (showAll)
         {

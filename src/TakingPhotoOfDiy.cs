@@ -17,9 +17,9 @@ public class TakingPhotoOfDiy : MonoBehaviour
     public Button takingPhotoBtn;
     public Button returnBtn;
 
-    public Animator animator1;
-    public Animator animator2;
-    public Animator animator3;
+    public Animator animator;
+    public Animator secondItemsAnimator;
+    public Animator faceFrameAnimator;
     public Transform secondItemsView;
     public Transform firstItemsView;
     public Transform scrollRect;
@@ -79,9 +79,9 @@ public class TakingPhotoOfDiy : MonoBehaviour
         faceFrame = transform.parent.Find("PhotoTakingView");
         faceFrame.gameObject.SetActive(false);
         
-        animator1 = GetComponent<Animator>();
-        animator2 = transform.Find("DIYItemView").GetComponent<Animator>();
-        animator3 = faceFrame.GetComponent<Animator>();
+        animator = GetComponent<Animator>();
+        secondItemsAnimator = transform.Find("DIYItemView").GetComponent<Animator>();
+        faceFrameAnimator = faceFrame.GetComponent<Animator>();
 
         particles = GameObject.Find("Canvas/Particles");
         particles.SetActive(false);
@@ -92,7 +92,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         showBoxBtn.onClick.AddListener(OnShowBoxBtn);
         showBoxBtn.gameObject.SetActive(false);
 
-        animator1.SetTrigger("showAll");
+        animator.SetTrigger("showAll");
         ScheduleManager.Schedule(() =>
         {
             AudioManager.Instance.PlayBgMusic(Resources.Load<AudioClip>("Sounds/SoundEffects/Flying"), true);
@@ -138,8 +138,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         firstItemsView.gameObject.SetActive(false);
         secondItemsView.gameObject.SetActive(true);
         InitDiyItems();
-        animator1.SetTrigger("hide");
-        animator2.SetTrigger("show");
+        animator.SetTrigger("hide");
+        secondItemsAnimator.SetTrigger("show");
         // The scroll to the left waits one second so it runs after the list is rebuilt and the
         // show animation has started; the same step is used by all four category buttons.
         ScheduleManager.Schedule(() =>
@@ -159,8 +159,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         firstItemsView.gameObject.SetActive(false);
         secondItemsView.gameObject.SetActive(true);
         InitDiyItems();
-        animator1.SetTrigger("hide");
-        animator2.SetTrigger("show");
+        animator.SetTrigger("hide");
+        secondItemsAnimator.SetTrigger("show");
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
@@ -177,8 +177,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         firstItemsView.gameObject.SetActive(false);
         secondItemsView.gameObject.SetActive(true);
         InitDiyItems();
-        animator1.SetTrigger("hide");
-        animator2.SetTrigger("show");
+        animator.SetTrigger("hide");
+        secondItemsAnimator.SetTrigger("show");
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
@@ -195,8 +195,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         firstItemsView.gameObject.SetActive(false);
         secondItemsView.gameObject.SetActive(true);
         InitDiyItems();
-        animator1.SetTrigger("hide");
-        animator2.SetTrigger("show");
+        animator.SetTrigger("hide");
+        secondItemsAnimator.SetTrigger("show");
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
@@ -213,8 +213,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         UIManager.instance.LockScreen(0.3f);
         if (show)
         {
-            animator1.SetTrigger("hide");
-            animator2.SetTrigger("hide");
+            animator.SetTrigger("hide");
+            secondItemsAnimator.SetTrigger("hide");
             show = false;
             AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_close");
             hideBtn.gameObject.SetActive(false);
@@ -222,8 +222,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         }
         else
         {
-            animator1.SetTrigger("show");
-            animator2.SetTrigger("show");
+            animator.SetTrigger("show");
+            secondItemsAnimator.SetTrigger("show");
             AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_open");
             show = true;
             hideBtn.gameObject.SetActive(true);
@@ -244,7 +244,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     void OnReturnBtn()
     {
         UIManager.instance.LockScreen(0.3f);
-        animator1.SetTrigger("show");
+        animator.SetTrigger("show");
         firstItemsView.gameObject.SetActive(true);
         secondItemsView.gameObject.SetActive(false);
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_open");
@@ -315,14 +315,14 @@ public class TakingPhotoOfDiy : MonoBehaviour
         item.localScale = Vector3.one;
         itemGo.name = "0";
         itemGo.SetActive(true);
-        var scrollRectHelper = itemGo.transform.GetComponent<ScrollRectItemClickHandle>();
-        if (scrollRectHelper == null)
+        var itemClickHandle = itemGo.transform.GetComponent<ScrollRectItemClickHandle>();
+        if (itemClickHandle == null)
         {
-            scrollRectHelper = itemGo.AddComponent<ScrollRectItemClickHandle>();
+            itemClickHandle = itemGo.AddComponent<ScrollRectItemClickHandle>();
         }
 
-        scrollRectHelper.onClickItem = OnClickItem;
-        scrollRectHelper.InitLock(GameData.instance.itemType, 0);
+        itemClickHandle.onClickItem = OnClickItem;
+        itemClickHandle.InitLock(GameData.instance.itemType, 0);
 
         // Icons are looked up as "iconIdx-firstIdx" files: the inner index counts up until a load
         // fails, then moves to the next group starting again at 1. The loop ends when the first
@@ -346,14 +346,14 @@ public class TakingPhotoOfDiy : MonoBehaviour
                 itemGo.SetActive(true);
                 var icon = item.Find("Icon").GetComponentInChildren<Image>();
                 icon.sprite = iconSprite;
-                scrollRectHelper = itemGo.transform.GetComponent<ScrollRectItemClickHandle>();
-                if (scrollRectHelper == null)
+                itemClickHandle = itemGo.transform.GetComponent<ScrollRectItemClickHandle>();
+                if (itemClickHandle == null)
                 {
-                    scrollRectHelper = itemGo.AddComponent<ScrollRectItemClickHandle>();
+                    itemClickHandle = itemGo.AddComponent<ScrollRectItemClickHandle>();
                 }
 
-                scrollRectHelper.onClickItem = OnClickItem;
-                scrollRectHelper.InitLock(GameData.instance.itemType, lastIdx);
+                itemClickHandle.onClickItem = OnClickItem;
+                itemClickHandle.InitLock(GameData.instance.itemType, lastIdx);
                 firstIdx++;
                 lastIdx++;
             }
@@ -474,8 +474,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         }
         else
         {
-            var script = clickedItem.GetComponent<ScrollRectItemClickHandle>();
-            script.clicked = true;
+            var itemClickHandle = clickedItem.GetComponent<ScrollRectItemClickHandle>();
+            itemClickHandle.clicked = true;
         }
     }
 
@@ -544,7 +544,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     public void OnShowBoxBtn()
     {
         showAll = true;
-        animator1.SetTrigger("showAll");
+        animator.SetTrigger("showAll");
         var box1 = transform.Find("box1");
         var box = transform.Find("box");
         var movePosition = box1.position;
@@ -569,7 +569,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     {
         showAll = false;
         UIManager.instance.LockScreen(1f);
-        animator1.SetTrigger("hideAll");
+        animator.SetTrigger("hideAll");
         var box1 = transform.Find("box1");
         var box = transform.Find("box");
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_close");
@@ -604,8 +604,8 @@ public class TakingPhotoOfDiy : MonoBehaviour
         var animTransform = transform.Find("CountDownCommon");
         animTransform.gameObject.SetActive(true);
         AudioManager.Instance.PlayMusic("Sounds/SoundEffects/Countdown_ok", 1f, false, false);
-        animator1.SetTrigger("hideAll");
-        animator2.SetTrigger("hide");
+        animator.SetTrigger("hideAll");
+        secondItemsAnimator.SetTrigger("hide");
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_close");
         var photoAnimTime = 2.5f;
         // Countdown portion is 6 seconds minus photoAnimTime, e.g. 6 - 2.5 = 3.5 seconds; with the
@@ -615,9 +615,9 @@ public class TakingPhotoOfDiy : MonoBehaviour
         AudioManager.Instance.StopMusicByPath("Sounds/SoundEffects/Countdown_ok");
         var photo = transform.Find("PhotoBox");
         photo.gameObject.SetActive(true);
-        animator1.SetTrigger("showAll");
-        animator1.SetTrigger("takePhoto");
-        animator2.SetTrigger("show");
+        animator.SetTrigger("showAll");
+        animator.SetTrigger("takePhoto");
+        secondItemsAnimator.SetTrigger("show");
         // The hide and show buttons are reset here because the panels were forced back open by
         // "showAll"; without this, show could stay false while the panels are visible and the next
         // toggle would hide instead of show.
@@ -653,11 +653,11 @@ public class TakingPhotoOfDiy : MonoBehaviour
 
         // JPEG quality 90 on a 0 to 100 scale; the bytes are written to disk while the popup
         // waits.
-        byte[] m_bytes = texture.EncodeToJPG(90);
+        byte[] bytes = texture.EncodeToJPG(90);
 
         //save in local to be unity photo view from storage
-        string m_tempPath = SaveToLocal(m_bytes);
-        Debug.Log("Write to " + m_tempPath);
+        string savedPath = SaveToLocal(bytes);
+        Debug.Log("Write to " + savedPath);
 
         yield return new WaitForSeconds(photoAnimTime);
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/pop_up_open");
@@ -689,9 +689,9 @@ public class TakingPhotoOfDiy : MonoBehaviour
     {
         if (bytes != null && bytes.Length > 0)
         {
-            string m_filePath = GameData.instance.getPhotoSavePath();
-            System.IO.File.WriteAllBytes(m_filePath, bytes);
-            return m_filePath;
+            string filePath = GameData.instance.getPhotoSavePath();
+            System.IO.File.WriteAllBytes(filePath, bytes);
+            return filePath;
 
         }
         return null;
@@ -704,7 +704,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
             ShowItemClickParticle();
             AudioManager.Instance.StopMusicByPath("Sounds/SoundEffects/electronic-warning-signal-with-pulsing-low-beep");
             AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Magic Wand_mp3");
-            animator3.SetTrigger("out");
+            faceFrameAnimator.SetTrigger("out");
         }
     }
 
@@ -717,7 +717,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         if (isMakeUp)
         {
             AudioManager.Instance.PlayMusic("Sounds/SoundEffects/electronic-warning-signal-with-pulsing-low-beep", 1f, true, false);
-            animator3.SetTrigger("in");
+            faceFrameAnimator.SetTrigger("in");
             faceFrame.gameObject.SetActive(true);
         }
     }
