@@ -158,7 +158,7 @@ public class ConstDefine {
     public const float LOCK_SCREEN_TIME_TAKE_PHOTO = 6.5f;
 
     /// <summary>
-    /// Seconds before the strip scrolls back to the left after the boxes open or close.
+    /// Seconds before a strip scrolls back to the left once its items are shown.
     /// </summary>
     public const float SCROLL_DELAY_TIME = 1;
     /// <summary>

@@ -12,7 +12,7 @@ public class Loading : MonoBehaviour
     /// Set before loading this scene; empty means nothing loads and the screen stays.
     /// </summary>
     public static string nextScene = string.Empty;
-    public static float loadingTime = 5;
+    public static float loadingTime = ConstDefine.LOADING_TIME;
     private AsyncOperation loadSceneOp;
 
     public static Action loadingCallback;

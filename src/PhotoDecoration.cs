@@ -162,11 +162,11 @@ public class PhotoDecoration: MonoBehaviour
 
 	void ScrollToLeft()
 	{
-		// Delayed by 1 so InitItems' layout settles before the scroll position is reset.
+		// Delayed so InitItems' layout settles before the scroll position is reset.
 		ScheduleManager.Schedule (() => {
 			ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(),
 				itemsParent.GetComponent<RectTransform>());
-		},1);
+		},ConstDefine.SCROLL_DELAY_TIME);
 	}
 
 	void OnParticleDecoBtn()
@@ -267,7 +267,7 @@ public class PhotoDecoration: MonoBehaviour
 	void OnHideBtn()
 	{
 		AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2", 1);
-		UIManager.instance.LockScreen (0.3f);
+		UIManager.instance.LockScreen (ConstDefine.LOCK_SCREEN_TIME_SHOW_HIDE);
 		if (show) {
 			animator.SetTrigger ("hide");
 			secondItemsAnimator.SetTrigger ("hide");
@@ -291,7 +291,7 @@ public class PhotoDecoration: MonoBehaviour
 	void OnReturnBtn()
 	{
 		AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2", 1);
-		UIManager.instance.LockScreen (0.3f);
+		UIManager.instance.LockScreen (ConstDefine.LOCK_SCREEN_TIME_SHOW_HIDE);
 		animator.SetTrigger ("show");
 		firstItemsView.gameObject.SetActive (true);
 		secondItemsView.gameObject.SetActive (false);

@@ -145,7 +145,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
-        }, 1);
+        }, ConstDefine.SCROLL_DELAY_TIME);
 
     }
 
@@ -164,7 +164,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
-        }, 1);
+        }, ConstDefine.SCROLL_DELAY_TIME);
     }
 
     void OnHeadWearBtn()
@@ -182,7 +182,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
-        }, 1);
+        }, ConstDefine.SCROLL_DELAY_TIME);
     }
 
     void OnBlusherBtn()
@@ -200,7 +200,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
-        }, 1);
+        }, ConstDefine.SCROLL_DELAY_TIME);
     }
 
     /// <summary>
@@ -210,7 +210,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     void OnHideBtn()
     {
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2");
-        UIManager.instance.LockScreen(0.3f);
+        UIManager.instance.LockScreen(ConstDefine.LOCK_SCREEN_TIME_SHOW_HIDE);
         if (show)
         {
             animator.SetTrigger("hide");
@@ -243,7 +243,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     /// </summary>
     void OnReturnBtn()
     {
-        UIManager.instance.LockScreen(0.3f);
+        UIManager.instance.LockScreen(ConstDefine.LOCK_SCREEN_TIME_SHOW_HIDE);
         animator.SetTrigger("show");
         firstItemsView.gameObject.SetActive(true);
         secondItemsView.gameObject.SetActive(false);
@@ -589,7 +589,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
         ScheduleManager.Schedule(() =>
         {
             ScrollRectHelper.instance.ScrollToLeft(scrollRect.GetComponent<RectTransform>(), itemsParent.GetComponent<RectTransform>());
-        }, 1);
+        }, ConstDefine.SCROLL_DELAY_TIME);
     }
 
     /// <summary>
@@ -599,7 +599,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     /// </summary>
     IEnumerator TakePhoto()
     {
-        UIManager.instance.LockScreen(6.5f);
+        UIManager.instance.LockScreen(ConstDefine.LOCK_SCREEN_TIME_TAKE_PHOTO);
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2");
         var animTransform = transform.Find("CountDownCommon");
         animTransform.gameObject.SetActive(true);
