@@ -137,14 +137,12 @@ public class Decoration : MonoBehaviour {
 
 		RectTransform rect = canvas.GetComponent<RectTransform> ();
 		float w = rect.rect.width;
-		float h = rect.rect.height;
 
 		CanvasScaler canvasScaler = canvas.GetComponent<CanvasScaler> ();
 		float cw = canvasScaler.referenceResolution.x;
-		float ch = canvasScaler.referenceResolution.y;
 
 		//scale
-		float scale = w / (float)cw * oriScale;
+		float scale = w / cw * oriScale;
 		transform.localScale = new Vector3 (scale, scale, scale);
 
 		// The scale hint waits until a photo is shown. The next touch or click hides it, and
@@ -201,8 +199,7 @@ public class Decoration : MonoBehaviour {
 			break;
 		case ItemType.eDecorationParticle:
 			addedDecoration = true;
-			string decoImagePathParticle = "Decoration/Particle";
-			GameObject decoTransformParticle = addDecoration("Particle", decoImagePathParticle, particleTextureNames[itemIndex]);
+			GameObject decoTransformParticle = addDecoration("Particle", "Decoration/Particle", particleTextureNames[itemIndex]);
 			// Each sticker type gets its own depth: picture -1, particle -2, text -3.
 			decoTransformParticle.transform.position = new Vector3(decoTransformParticle.transform.position.x, decoTransformParticle.transform.position.y, -2);
 			// This overrides the parent-derived scale set in addDecoration.
@@ -210,15 +207,13 @@ public class Decoration : MonoBehaviour {
 			break;
 		case ItemType.eDecorationPaper:
 			addedDecoration = true;
-			string decoImagePathPic = "Decoration/Picture";
-			GameObject decoTransformPic = addDecoration("Picture", decoImagePathPic, picTextureNames[itemIndex]);
+			GameObject decoTransformPic = addDecoration("Picture", "Decoration/Picture", picTextureNames[itemIndex]);
 			decoTransformPic.transform.position = new Vector3(decoTransformPic.transform.position.x, decoTransformPic.transform.position.y, -1);
 			decoTransformPic.transform.localScale = new Vector3(1, 1, 1);
 			break;
 		case ItemType.eDecorationText:
 			addedDecoration = true;
-			string decoImagePathText = "Decoration/Text";
-			GameObject decoTransformText = addDecoration("Text", decoImagePathText, textTextureNames[itemIndex]);
+			GameObject decoTransformText = addDecoration("Text", "Decoration/Text", textTextureNames[itemIndex]);
 			decoTransformText.transform.position = new Vector3(decoTransformText.transform.position.x, decoTransformText.transform.position.y, -3);
 			decoTransformText.transform.localScale = new Vector3(1, 1, 1);
 			break;
@@ -261,7 +256,7 @@ public class Decoration : MonoBehaviour {
 		dragAndScale.scaleUnit = 0.1f;
 
 		// Added after the sprite is assigned, so Unity sizes the box to the sprite bounds.
-		BoxCollider2D collider = go.AddComponent<BoxCollider2D> ();
+		go.AddComponent<BoxCollider2D> ();
 
 		return go;
 	}

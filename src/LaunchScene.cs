@@ -10,7 +10,6 @@ using DG.Tweening;
 public class LaunchScene : MonoBehaviour
 {
     // Use this for initialization
-    [SerializeField]
     void Start()
     {
         PluginManager.Instance.AddNetworkCheckCallBack((msg) =>

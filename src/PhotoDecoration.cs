@@ -53,7 +53,7 @@ public class PhotoDecoration: MonoBehaviour
 		DragAndScale.dragRect = transform.Find ("DragRect").GetComponent<RectTransform> ();
 
 		Transform popupCanvas = transform.parent.Find ("popupCanvas");
-		gameObject.AddComponent<HomeAndShopBtnDeal> ().parentTransform = popupCanvas.transform;
+		gameObject.AddComponent<HomeAndShopBtnDeal> ().parentTransform = popupCanvas;
 
 
 		particleDecoBtn = transform.Find("box1/GameObject/ParticleButton").GetComponent<Button>();

@@ -99,8 +99,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
     void Awake()
     {
         Transform popupCanvas = transform.parent.Find("popupCanvas");
-        HomeAndShopBtnDeal homeAndShopBtnDeal = gameObject.AddComponent<HomeAndShopBtnDeal>();
-        homeAndShopBtnDeal.parentTransform = popupCanvas.transform;
+        gameObject.AddComponent<HomeAndShopBtnDeal>().parentTransform = popupCanvas;
 
         // Set before the strip is built so other scripts can reach this view during Awake.
         instance = this;
@@ -300,7 +299,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
 
         if (selectedItem != null)
         {
-            if (FullVisible(selectedItem, scrollRect.GetComponent<Transform>()) && IapManager.instance.CheckRights(GameData.instance.itemType, int.Parse(selectedItem.name)))
+            if (FullVisible(selectedItem, scrollRect.transform) && IapManager.instance.CheckRights(GameData.instance.itemType, int.Parse(selectedItem.name)))
             {
                 selectedItem.Find("ItemSelectedParticles").gameObject.SetActive(true);
             }
@@ -316,7 +315,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
             child = itemsParent.GetChild(i);
             // Items partly outside the viewport are made non-interactable so they cannot be picked
             // while clipped.
-            if (FullVisible(child, scrollRect.GetComponent<Transform>()))
+            if (FullVisible(child, scrollRect.transform))
             {
                 child.GetComponent<Toggle>().interactable = true;
             }
@@ -347,7 +346,7 @@ public class TakingPhotoOfBuildInEffect : MonoBehaviour
         GameData.instance.itemType = ItemType.eBuildIn;
         // The effect is applied only when the item is fully visible and unlocked; otherwise the
         // handler is flagged as clicked and the callback is not raised.
-        if (FullVisible(clickedTransform, scrollRect.GetComponent<Transform>()) && IapManager.instance.CheckRights(GameData.instance.itemType, int.Parse(clickedTransform.name)))
+        if (FullVisible(clickedTransform, scrollRect.transform) && IapManager.instance.CheckRights(GameData.instance.itemType, int.Parse(clickedTransform.name)))
         {
             selectedItem.Find("ItemSelectedParticles").gameObject.SetActive(true);
             if (selectedItem.Find("ItemClickParticles") != null)

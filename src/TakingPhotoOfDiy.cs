@@ -41,7 +41,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
     void Awake()
     {
         var popupCanvas = transform.parent.Find("popupCanvas");
-        gameObject.AddComponent<HomeAndShopBtnDeal>().parentTransform = popupCanvas.transform;
+        gameObject.AddComponent<HomeAndShopBtnDeal>().parentTransform = popupCanvas;
         
         eyeShadowBtn = transform.Find("box1/GameObject/eye_shadow_1").GetComponent<Button>();
         rougeBtn = transform.Find("box1/GameObject/rouge_1").GetComponent<Button>();
@@ -530,7 +530,7 @@ public class TakingPhotoOfDiy : MonoBehaviour
             child = itemsParent.GetChild(i);
             // Only fully visible items accept input, which keeps partly clipped items from being
             // selected at the viewport edge.
-            if (FullVisible(child, scrollRect.GetComponent<Transform>()))
+            if (FullVisible(child, scrollRect))
             {
                 child.GetComponent<Toggle>().interactable = true;
             }

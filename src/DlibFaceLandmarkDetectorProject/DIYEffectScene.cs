@@ -173,8 +173,7 @@ namespace DlibFaceLandmarkDetectorProject
         {
             if (!_askedFace)
             {
-                photoTakingOfDIYView.GetComponent<
-                TakingPhotoOfDiy>().UrgeUserFace();
+                photoTakingOfDIYView.GetComponent<TakingPhotoOfDiy>().UrgeUserFace();
             }
             _askedFace = true;
         }
