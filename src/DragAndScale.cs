@@ -30,7 +30,7 @@ public class DragAndScale : MonoBehaviour
 
     private Vector3 lastPosition = Vector3.zero;
 
-    private Vector3[] v4 = new Vector3[4];
+    private Vector3[] corners = new Vector3[4];
 
     private void Awake()
     {
@@ -102,9 +102,9 @@ public class DragAndScale : MonoBehaviour
             Vector3 mouseWorldPos = renderCamera.ScreenToWorldPoint(Input.mousePosition);
             if (dragRect != null)
             {
-                dragRect.GetWorldCorners(v4);
-                if (mouseWorldPos.x > v4[0].x && mouseWorldPos.x < v4[2].x &&
-                    mouseWorldPos.y > v4[0].y && mouseWorldPos.y < v4[2].y)
+                dragRect.GetWorldCorners(corners);
+                if (mouseWorldPos.x > corners[0].x && mouseWorldPos.x < corners[2].x &&
+                    mouseWorldPos.y > corners[0].y && mouseWorldPos.y < corners[2].y)
                 {
                     // enter photo area to select
                 }
@@ -156,19 +156,19 @@ public class DragAndScale : MonoBehaviour
                 Vector3 currentPos = renderCamera.ScreenToWorldPoint(Input.mousePosition);
                 if (dragRect != null)
                 {
-                    dragRect.GetWorldCorners(v4);
+                    dragRect.GetWorldCorners(corners);
                     if (target.name == "Photo")
                     {
                         float mid = 0.5f;
-                        if (currentPos.x > v4[0].x + mid && currentPos.x < v4[2].x - mid &&
-                           currentPos.y > v4[0].y + mid * 3 && currentPos.y < v4[2].y - mid * 3)
+                        if (currentPos.x > corners[0].x + mid && currentPos.x < corners[2].x - mid &&
+                           currentPos.y > corners[0].y + mid * 3 && currentPos.y < corners[2].y - mid * 3)
                         {
                             currentPos -= distanceXYZ;
                             target.position = currentPos + posZ;
                         }
                     }
-                    else if (currentPos.x > v4[0].x && currentPos.x < v4[2].x &&
-                       currentPos.y > v4[0].y && currentPos.y < v4[2].y)
+                    else if (currentPos.x > corners[0].x && currentPos.x < corners[2].x &&
+                       currentPos.y > corners[0].y && currentPos.y < corners[2].y)
                     {
                         currentPos -= distanceXYZ;
                         target.position = currentPos + posZ;

@@ -71,14 +71,14 @@ public class GameData
     // list all taked photo from latest to earliest
     public List<string> listAllPhoto()
     {
-        List<string> fotoPaths = new List<string>();
+        List<string> photoPaths = new List<string>();
         int idx = getPhotoSavedIndex();
         for (int i = idx; i >= 0; i--)
         {
             string path = getPhotoSaveDir() + kPhotoSaveNamePre + i + kPhotoSaveNameExt;
             if (System.IO.File.Exists(path))
             {
-                fotoPaths.Add(path);
+                photoPaths.Add(path);
             }
         }
         for (int i = kMaxPhoto - 1; i > idx; i--)
@@ -86,9 +86,9 @@ public class GameData
             string path = getPhotoSaveDir() + kPhotoSaveNamePre + i + kPhotoSaveNameExt;
             if (System.IO.File.Exists(path))
             {
-                fotoPaths.Add(path);
+                photoPaths.Add(path);
             }
         }
-        return fotoPaths;
+        return photoPaths;
     }
 }

@@ -9,7 +9,7 @@ using UnityEngine.Events;
 /// </summary>
 public class PhotoAlbumUI : MonoBehaviour
 {
-    private Dictionary<string, Sprite> dict = new Dictionary<string, Sprite>();
+    private Dictionary<string, Sprite> slotSprites = new Dictionary<string, Sprite>();
 
     private Button backBtn = null;
 
@@ -79,19 +79,19 @@ public class PhotoAlbumUI : MonoBehaviour
                     // in that child.
                     photoSlot1Btn.transform.Find("PhotoBox2").GetComponent<Image>().sprite = sp;
                     // Keyed by button name, so the four PhotoBox names must stay distinct.
-                    dict[photoSlot1Btn.name] = sp;
+                    slotSprites[photoSlot1Btn.name] = sp;
                     break;
                 case 2:
                     photoSlot2Btn.transform.Find("PhotoBox2").GetComponentInChildren<Image>().sprite = sp;
-                    dict[photoSlot2Btn.name] = sp;
+                    slotSprites[photoSlot2Btn.name] = sp;
                     break;
                 case 3:
                     photoSlot3Btn.transform.Find("PhotoBox2").GetComponentInChildren<Image>().sprite = sp;
-                    dict[photoSlot3Btn.name] = sp;
+                    slotSprites[photoSlot3Btn.name] = sp;
                     break;
                 case 4:
                     photoSlot4Btn.transform.Find("PhotoBox2").GetComponentInChildren<Image>().sprite = sp;
-                    dict[photoSlot4Btn.name] = sp;
+                    slotSprites[photoSlot4Btn.name] = sp;
                     break;
                 default:
                     break;
@@ -114,7 +114,7 @@ public class PhotoAlbumUI : MonoBehaviour
     {
         AudioManager.Instance.PlaySoundEffect("Sounds/SoundEffects/Button Click 2", 1f, 0f);
         Sprite sprite = null;
-        if (dict.TryGetValue(slotBtn.name, out sprite))
+        if (slotSprites.TryGetValue(slotBtn.name, out sprite))
         {
             animator.SetTrigger("hide");
             ScheduleManager.Schedule(delegate () {

@@ -10,7 +10,7 @@ public class ScrollRectHelper : MonoBehaviour
         {
             if (_instance == null)
             {
-                GameObject go = new GameObject("[SrollRectHelper]");
+                GameObject go = new GameObject("[ScrollRectHelper]");
                 _instance = go.AddComponent<ScrollRectHelper>();
             }
             return _instance;
